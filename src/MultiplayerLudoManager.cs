@@ -58,7 +58,7 @@ public class MultiplayerLudoManager : MonoBehaviour
     public Image[] profile_Images;
     public Image[] WinnersImages;
 
-    string serverURL = "http://game.example/api";
+    public string serverURL = "http://game.example/api";
     private string localURL = "192.168.1.117:8080";
     private string loginURL = "/user/login";
     private string updateGems = "/user/updateGems";
@@ -456,6 +456,10 @@ public class MultiplayerLudoManager : MonoBehaviour
         Debug.Log("3");
         _currentPlayerIndex = -1;
         Client cine = FindObjectOfType<Client>();
+        if (myID == 0)
+        {
+            NextTurn();
+        }
 
     }
 
@@ -608,6 +612,7 @@ public class MultiplayerLudoManager : MonoBehaviour
 
             _currentPlayerIndex = index;
             currentindex = index;
+            runningPlayerID = index;
             _activePlayerModel = null;
 
             for (int i = 0; i < StackButtons.Length; i++)
@@ -689,6 +694,7 @@ public class MultiplayerLudoManager : MonoBehaviour
                 StackButtons[i].gameObject.SetActive(true);
                 HighlighterImages[i].gameObject.SetActive(true);
                 StackButtons[i].gameObject.GetComponent<Image>().sprite = DiceSprites[(values[i] - 1) % DiceSprites.Length];
+                StackButtons[i].GetComponentInChildren<Text>().text = values[i].ToString();
             }
             else
             {
@@ -797,6 +803,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         }
         turnChanged = false;
         reRoll = false;
+        _repeatTurn = false;
         Debug.Log("1 Dice Value " + diceRoll);
         _PlayerModels[_currentPlayerIndex].MultiplayerController.StopRolling();
         if (PlayerPrefs.GetInt("Gems") > gemCount)
@@ -1223,7 +1230,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         if (PlayerLeft == 1 && !gameOver)
         {
             gameOver = true;
-            MultiplayerModel MultiplayerModel1 = GetAlignedPlayerModel(_PlayerModels[myID].MultiplayerController);
+            MultiplayerModel MultiplayerModel1 = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4);
             MultiplayerModel1.winSequence = PlayerCount - PlayerLeft;
             FindObjectOfType<Client>().send("CGOTIDONE|" + myID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id + "");
             client.send("CGOTIDONE|" + _PlayerModels[myID].id + "|" + MultiplayerModel.winSequence);

@@ -14,7 +14,7 @@ public class PlayGame : MonoBehaviour
     public InputField cheatField;
     public Text[] names = new Text[4];
 
-    private string serverURL = "http://demo.example/game"; // Server URL
+    public string serverURL = "http://demo.example/game"; // Server URL
     private string localURL = "192.168.1.117:8080";
     private string loginURL = "/user/login"; // Login URL
 

@@ -90,6 +90,16 @@ public class Server : MonoBehaviour
 		disconnectList.Clear();
 	}
 
+	private void OnDestroy()
+	{
+		serverStarted = false;
+		if (server != null)
+			server.Stop();
+		if (clients != null)
+			foreach (ServerClient c in clients)
+				c.tcp.Close();
+	}
+
 	private void startListening()
 	{
 		server.BeginAcceptTcpClient(AcceptTcpClient, server);
@@ -97,6 +107,7 @@ public class Server : MonoBehaviour
 
 	private void AcceptTcpClient(System.IAsyncResult ar)
 	{
+		if (!serverStarted) return;
 		TcpListener listener = (TcpListener)ar.AsyncState;
 		string allUsers = "";
 		foreach (ServerClient i in clients)
@@ -187,6 +198,10 @@ public class Server : MonoBehaviour
 			case "CGOTI":
 				   
 					Broadcast("SGOTI|" + aData[1] + "|" + aData[2] + "|" + aData[3] + "|" + aData[4], clients);
+				break;
+
+			default:
+					Broadcast("S" + data.Substring(1), clients);
 				break;
 		}
 	}
