@@ -42,6 +42,7 @@ public class GameSetup : MonoBehaviour
 		server = new GameObject("Server").AddComponent<Server>();
 		server.port = port;
 		server.Init();
+		Debug.Log("Table code: " + port);
 		joinTable(players, port, true);
 	}
 
