@@ -132,8 +132,15 @@ public class Client : MonoBehaviour
 
 	public void send(string data)
 	{
-		writer.WriteLine(data);
-		writer.Flush();
+		try
+		{
+			writer.WriteLine(data);
+			writer.Flush();
+		}
+		catch (System.Exception e)
+		{
+			Debug.Log("Write error : " + e.Message);
+		}
 	}
 
 	public void CloseSocket()

@@ -1,0 +1,268 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+using static Play;
+
+// This device plays the table scene through its Client and the real Server; the other device is protocol lines over loopback.
+public class OnlineTests : IDisposable
+{
+	class Device : IDisposable
+	{
+		readonly TcpClient tcp;
+		readonly StreamReader reader;
+		readonly StreamWriter writer;
+
+		public Device(string code)
+		{
+			tcp = new TcpClient("127.0.0.1", int.Parse(code));
+			reader = new StreamReader(tcp.GetStream());
+			writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
+		}
+
+		public void Send(string line) { writer.WriteLine(line); }
+
+		// Runs frames until a line that starts so arrives.
+		public string Expect(string start)
+		{
+			while (true)
+			{
+				Task<string> line = reader.ReadLineAsync();
+				for (int i = 0; i < 3000 && !line.IsCompleted; i++)
+					Step(Frame);
+				Assert.True(line.IsCompleted, "no " + start);
+				if (line.Result.StartsWith(start))
+					return line.Result;
+			}
+		}
+
+		public void Dispose() { tcp.Close(); }
+	}
+
+	Device bob;
+
+	// Logs in, hosts a table from the lobby, and Bob joins it with the code.
+	Device Host(string button = "Host2", bool gems = false)
+	{
+		SystemInfo.deviceUniqueIdentifier = "online-device";
+		Load(0);
+		Click("Play");
+		Step(0.2f);
+		if (!gems)
+			PlayerPrefs.SetInt("Gems", 0);
+		Click("Bet100");
+		Click(button);
+		Until(() => GameSetup.Names[0] != null);
+		for (int i = 0; i < 5; i++)
+			Click("Logo");
+		bob = new Device(GameSetup.instance.gettableID());
+		bob.Expect("SWHO|" + PlayerPrefs.GetString("Name") + "," + PlayerPrefs.GetInt("id") + "|");
+		bob.Send("CWHO|Bob,77|0");
+		bob.Expect("SCNN|Bob,77");
+		return bob;
+	}
+
+	public void Dispose()
+	{
+		bob?.Dispose();
+		Client client = UnityEngine.Object.FindObjectOfType<Client>();
+		if (client)
+		{
+			client.CloseSocket();
+			UnityEngine.Object.Destroy(client.gameObject);
+		}
+		GameSetup.instance?.disconnectCLient();
+	}
+
+	static void Roll(int value)
+	{
+		Type("cheatF", value);
+		Click("YellowDice");
+	}
+
+	static MultiplayerGoti Goti(string name) { return Find<MultiplayerGoti>(name); }
+
+	static void Place(string name, int position)
+	{
+		Goti(name).Position = position;
+		MultiplayerLudoManager.Instance.AddPlayerOnMap(Goti(name).GetMapIndex(), Goti(name));
+	}
+
+	[Fact]
+	public void JoinRollMoveAndPassTheTurn()
+	{
+		Host().Expect("SMOVE|0");
+		Assert.Equal(PlayerPrefs.GetString("Name"), Text("YellowName"));
+		Until(() => Text("RedName") == "Bob" && Clickable("YellowDice"));
+		Assert.False(Clickable("RedDice"));
+
+		Roll(2);
+		bob.Expect("SMROLL|2");
+		bob.Expect("SMOVE|1");
+		Until(() => !Clickable("YellowDice"));
+		bob.Send("CMOVE|0|1|1");
+		bob.Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+
+		Roll(6);
+		bob.Expect("SMROLL|6");
+		Until(() => Clickable("Yellow1"));
+		Assert.Equal("6", Text("Stack0Value"));
+		Click("Yellow1");
+		bob.Expect("SGOTI|6|0|Yellow|0");
+		bob.Expect("SMOVE|1");
+		Assert.Equal(0, Goti("Yellow1").GetMapIndex());
+
+		bob.Send("CMROLL|6");
+		bob.Expect("SMROLL|6");
+		bob.Send("CGOTI|6|1|Red|2");
+		bob.Expect("SGOTI");
+		Until(() => Goti("Red3").GetMapIndex() == 26);
+	}
+
+	[Fact]
+	public void KillSendsTheVictimHomeAndGivesAnotherRoll()
+	{
+		Host().Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		Place("Red1", 31);
+		Place("Yellow1", 2);
+		Roll(3);
+		bob.Expect("SGOTI|3|0|Yellow|0");
+		Until(() => Goti("Red1").Position == -1 && Clickable("YellowDice"));
+		Assert.Equal(5, Goti("Yellow1").GetMapIndex());
+
+		Roll(4);
+		bob.Expect("SGOTI|4|0|Yellow|0");
+		bob.Expect("SMOVE|1");
+		Assert.Equal(9, Goti("Yellow1").GetMapIndex());
+
+		Place("Red2", 31);
+		bob.Send("CMROLL|4");
+		bob.Expect("SMROLL|4");
+		bob.Send("CGOTI|4|1|Red|1");
+		bob.Expect("SGOTI");
+		Until(() => Goti("Yellow1").Position == -1);
+		Assert.Equal(9, Goti("Red2").GetMapIndex());
+	}
+
+	[Fact]
+	public void TwoValuesAskForTheValueThroughTheStack()
+	{
+		Host().Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		Place("Yellow1", 1);
+		Place("Yellow2", 3);
+		bob.Send("CMROLL|2");
+		bob.Expect("SMROLL|2");
+		bob.Send("CMROLL|3");
+		bob.Expect("SMROLL|3");
+		Until(() => Shown("Stack1") && Clickable("Yellow1"));
+		Click("Yellow1");
+		Click("Stack1");
+		bob.Expect("SGOTI|3|0|Yellow|0");
+		Until(() => Goti("Yellow1").Position == 4);
+		Assert.Equal("2", Text("Stack0Value"));
+		Assert.False(Shown("Stack1"));
+	}
+
+	[Fact]
+	public void StackAnswersWhichValueAGotiCanTake()
+	{
+		Host().Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		MultiplayerLudoManager manager = MultiplayerLudoManager.Instance;
+		Place("Yellow2", 55);
+		Place("Yellow3", 1);
+		int[] stack = manager.getStackValues();
+		stack[0] = 3;
+		stack[1] = 6;
+		manager._arrayPointer = 1;
+		Assert.Equal(MultiplayerLudoManager.CanNotMove, manager.GetAvailableDiceServer(Goti("Yellow2")));
+		Assert.Equal(MultiplayerLudoManager.MultipleValuesAvailable, manager.GetAvailableDiceServer(Goti("Yellow3")));
+		Assert.Equal(6, manager.GetAvailableDiceServer(Goti("Yellow1")));
+		Assert.Equal(new[] { 3, 0 }, stack[..2]);
+	}
+
+	[Fact]
+	public void GemsBuyAReRoll()
+	{
+		Host(gems: true).Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		Roll(5);
+		Assert.True(Shown("Gems"));
+		Click("Gems");
+		Assert.Equal(AccountServer.StartGems - 2, PlayerPrefs.GetInt("Gems"));
+		Assert.True(Clickable("YellowDice"));
+		Roll(6);
+		Step(3.5f);
+		Assert.False(Shown("Gems"));
+		Assert.Equal("SMROLL|6", bob.Expect("SMROLL"));
+	}
+
+	[Fact]
+	public void AllFourHomeShowsTheWinners()
+	{
+		Host().Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		for (int i = 1; i <= 3; i++)
+			Goti("Yellow" + i).Position = MultiplayerLudoGame.Home;
+		MultiplayerLudoManager._PlayerModels[0].WinCount = 3;
+		Goti("Yellow4").Position = MultiplayerLudoGame.Home - 1;
+		Roll(1);
+		bob.Expect("SGOTI|1|0|Yellow|3");
+		Until(() => Shown("WinningScreen"));
+		Assert.Equal(PlayerPrefs.GetString("Name"), Text("Winner0Name"));
+		Assert.Equal("Bob", Text("Winner1Name"));
+		Assert.Equal("200", Text("Coins0"));
+	}
+
+	[Fact]
+	public void OtherPlayerLeavingWinsTheTable()
+	{
+		Host().Expect("SMOVE|0");
+		bob.Send("CLEFT|1");
+		bob.Expect("SLEFT|1");
+		Until(() => Shown("WinningScreen"));
+		Assert.Equal("Left", Text("RedName"));
+		Assert.Equal(PlayerPrefs.GetString("Name"), Text("Winner0Name"));
+	}
+
+	[Fact]
+	public void HostLeavingShowsTheExitScreen()
+	{
+		Server server = new GameObject("Server").AddComponent<Server>();
+		server.port = FreePort();
+		server.Init();
+		bob = new Device(server.port.ToString());
+		bob.Expect("SWHO|");
+		bob.Send("CWHO|Bob,77|1");
+		bob.Expect("SCNN|Bob,77");
+		Load(1);
+		Type("TableCode", server.port);
+		Click("Join2");
+		Until(() => Shown("RedName") && Text("RedName") != "");
+		Assert.Equal("Bob", Text("YellowName"));
+		Assert.Equal(1, MultiplayerLudoManager.myID);
+		UnityEngine.Object.Destroy(server.gameObject);
+		Until(() => Shown("ExitScreen"));
+	}
+
+	[Fact]
+	public void PrivateTableStartsWhenTheHostSaysSo()
+	{
+		Host("CreatePrivate");
+		Assert.True(Shown("PrivateTable"));
+		Assert.Equal(GameSetup.instance.gettableID(), Text("PrivateID"));
+		Assert.True(Shown("Start"));
+		Until(() => Text("RedName") == "Bob");
+		Click("Start");
+		bob.Expect("SSTART|");
+		bob.Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		Assert.False(Shown("PrivateTable"));
+		Assert.Equal("Bob", Text("RedName"));
+	}
+}
