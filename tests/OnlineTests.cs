@@ -231,7 +231,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void HostLeavingShowsTheExitScreen()
+	public void JoinerPlaysItsSeatAndSeesTheHostLeave()
 	{
 		Server server = new GameObject("Server").AddComponent<Server>();
 		server.port = FreePort();
@@ -246,6 +246,18 @@ public class OnlineTests : IDisposable
 		Until(() => Shown("RedName") && Text("RedName") != "");
 		Assert.Equal("Bob", Text("YellowName"));
 		Assert.Equal(1, MultiplayerLudoManager.myID);
+		PlayerPrefs.SetInt("Gems", 0);
+		for (int i = 0; i < 5; i++)
+			Click("Logo");
+		bob.Send("CMOVE|1|1|0");
+		bob.Expect("SMOVE|1");
+		Until(() => Clickable("RedDice"));
+		Type("cheatF", 6);
+		Click("RedDice");
+		bob.Expect("SMROLL|6");
+		Until(() => Clickable("Red1"));
+		Click("Red1");
+		bob.Expect("SGOTI|6|1|Red|0");
 		UnityEngine.Object.Destroy(server.gameObject);
 		Until(() => Shown("ExitScreen"));
 	}
