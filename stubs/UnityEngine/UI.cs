@@ -29,7 +29,7 @@ namespace UnityEngine.UI
 					}
 					catch (Exception e)
 					{
-						Debug.LogError(e);
+						Engine.LogException(e);
 					}
 				}
 			}

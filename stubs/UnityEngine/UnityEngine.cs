@@ -92,9 +92,15 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Debug.LogError(e.InnerException);
+				LogException(e.InnerException);
 				return null;
 			}
+		}
+
+		// An error in a script is one line, and the loop goes on.
+		internal static void LogException(Exception e)
+		{
+			Debug.LogError(e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
 		}
 
 		internal static void Step(Coroutine r)
@@ -114,7 +120,7 @@ namespace UnityEngine
 				}
 				catch (Exception ex)
 				{
-					Debug.LogError(ex);
+					LogException(ex);
 					r.done = true;
 					return;
 				}
