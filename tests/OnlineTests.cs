@@ -64,6 +64,13 @@ public class OnlineTests : IDisposable
 		return bob;
 	}
 
+	// The table has started and it is this device's turn.
+	void HostOnTurn(bool gems = false)
+	{
+		Host(gems: gems).Expect("SMOVE|0");
+		Until(() => Clickable("YellowDice"));
+	}
+
 	public void Dispose()
 	{
 		bob?.Dispose();
@@ -125,8 +132,7 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void KillSendsTheVictimHomeAndGivesAnotherRoll()
 	{
-		Host().Expect("SMOVE|0");
-		Until(() => Clickable("YellowDice"));
+		HostOnTurn();
 		Place("Red1", 31);
 		Place("Yellow1", 2);
 		Roll(3);
@@ -151,8 +157,7 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void TwoValuesAskForTheValueThroughTheStack()
 	{
-		Host().Expect("SMOVE|0");
-		Until(() => Clickable("YellowDice"));
+		HostOnTurn();
 		Place("Yellow1", 1);
 		Place("Yellow2", 3);
 		bob.Send("CMROLL|2");
@@ -171,8 +176,7 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void StackAnswersWhichValueAGotiCanTake()
 	{
-		Host().Expect("SMOVE|0");
-		Until(() => Clickable("YellowDice"));
+		HostOnTurn();
 		MultiplayerLudoManager manager = MultiplayerLudoManager.Instance;
 		Place("Yellow2", 55);
 		Place("Yellow3", 1);
@@ -189,8 +193,7 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void GemsBuyAReRoll()
 	{
-		Host(gems: true).Expect("SMOVE|0");
-		Until(() => Clickable("YellowDice"));
+		HostOnTurn(gems: true);
 		Roll(5);
 		Assert.True(Shown("Gems"));
 		Click("Gems");
@@ -205,8 +208,7 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void AllFourHomeShowsTheWinners()
 	{
-		Host().Expect("SMOVE|0");
-		Until(() => Clickable("YellowDice"));
+		HostOnTurn();
 		for (int i = 1; i <= 3; i++)
 			Goti("Yellow" + i).Position = MultiplayerLudoGame.Home;
 		MultiplayerLudoManager._PlayerModels[0].WinCount = 3;
