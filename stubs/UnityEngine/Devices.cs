@@ -129,7 +129,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string persistentDataPath = Path.GetTempPath();
-		public static bool isEditor { get { return false; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 	}
 

@@ -310,7 +310,6 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 
 		public Transform parent { get { return parentTransform; } }
-		public int childCount { get { return children.Count; } }
 
 		public void SetParent(Transform parent)
 		{
