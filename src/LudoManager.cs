@@ -37,6 +37,7 @@ public class LudoManager : MonoBehaviour
 		foreach (PlayerController player in Players)
 		{
 			player.StopRolling();
+			player.DeactivateGotis();
 		}
 		Players[_currentPlayerIndex].AllowRolling();
 		UpdateStack();

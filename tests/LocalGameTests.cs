@@ -40,6 +40,7 @@ public class LocalGameTests
 		Step(1.2f);
 		Assert.Equal("dice4", Find<Image>("YellowFace").sprite.name);
 		Assert.Equal("4", Text("Stack0Value"));
+		Assert.False(Clickable("Green1"));
 		Step(0.5f);
 		Assert.True(Clickable("GreenDice"));
 		Assert.False(Clickable("YellowDice"));
