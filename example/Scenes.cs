@@ -51,7 +51,13 @@ public static class Scenes
 				{
 					string text = t.GetComponent<Text>()?.text ?? t.GetComponent<InputField>()?.text;
 					Button b = t.GetComponent<Button>();
-					Console.WriteLine("  " + t.name + (text != null ? ": " + text : "") + (b == null ? "" : b.interactable && b.enabled ? " [button]" : " [button off]"));
+					Slider slider = t.GetComponent<Slider>();
+					Vector3 scale = t.localScale;
+					RectTransform rect = t as RectTransform;
+					Console.WriteLine("  " + t.name + (text != null ? ": " + text : "") + (b == null ? "" : b.interactable && b.enabled ? " [button]" : " [button off]")
+						+ (slider != null ? " value " + slider.value : "")
+						+ (scale.x != 1 || scale.y != 1 || scale.z != 1 ? " scale " + scale : "")
+						+ (rect != null && (rect.offsetMax.x != 0 || rect.offsetMax.y != 0) ? " offsetMax " + rect.offsetMax : ""));
 				}
 				break;
 			default:
