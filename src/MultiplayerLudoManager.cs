@@ -95,6 +95,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         Instance = this;
         removedPlayers = new List<int>();
         PlayerCount = GameSetup.instance.getPlayersCount();
+        _players = PlayerCount;
         Debug.Log("Player count " + PlayerCount);
 
         if (GameSetup.instance.isHostofTable && PlayerCount == 1)
@@ -431,7 +432,7 @@ public class MultiplayerLudoManager : MonoBehaviour
                     for (int i = 0; i < Players.Length; i++)
                     {
 
-                        _PlayerModels[i] = new MultiplayerModel(_PlayerModels[i].id, Players[i].GetComponentInChildren<MultiplayerController>(), GameSetup.Names[i], true, Players[i].GetComponentInChildren<MultiplayerController>().Color);
+                        _PlayerModels[i] = new MultiplayerModel(_PlayerModels[i]?.id ?? 0, Players[i].GetComponentInChildren<MultiplayerController>(), _PlayerModels[i]?.name, true, Players[i].GetComponentInChildren<MultiplayerController>().Color);
                     }
                     for (int i = 0; i < PlayerCount; i++)
                     {
@@ -1146,8 +1147,8 @@ public class MultiplayerLudoManager : MonoBehaviour
             Debug.Log("playersAtIndex.Count == 1");
             Debug.Log("!playersAtIndex[0].IsInMyGroup(MultiplayerGoti)");
             GetAlignedPlayerModel(MultiplayerController).score++;
-            playersAtIndex[0].Kill();
-            playersAtIndex.RemoveAt(0);
+            MultiplayerGoti.Kill();
+            playersAtIndex.Remove(MultiplayerGoti);
             return true;
         }
         else
@@ -1230,10 +1231,10 @@ public class MultiplayerLudoManager : MonoBehaviour
         if (PlayerLeft == 1 && !gameOver)
         {
             gameOver = true;
-            MultiplayerModel MultiplayerModel1 = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4);
+            MultiplayerModel MultiplayerModel1 = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4 && !removedPlayers.Contains(System.Array.IndexOf(_PlayerModels, model)));
             MultiplayerModel1.winSequence = PlayerCount - PlayerLeft;
-            FindObjectOfType<Client>().send("CGOTIDONE|" + myID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id + "");
-            client.send("CGOTIDONE|" + _PlayerModels[myID].id + "|" + MultiplayerModel.winSequence);
+            FindObjectOfType<Client>().send("CGOTIDONE|" + System.Array.IndexOf(_PlayerModels, MultiplayerModel1) + "|" + MultiplayerModel1.winSequence + "|" + MultiplayerModel1.id + "");
+            client.send("CGOTIDONE|" + MultiplayerModel1.id + "|" + MultiplayerModel1.winSequence);
             GameOver();
         }
     }

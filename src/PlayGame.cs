@@ -97,14 +97,22 @@ public class PlayGame : MonoBehaviour
         Debug.Log("sdrfaf");
         string jsonString = www.text;
         Debug.Log(www.error);
-        ROOTJSON json = JsonUtility.FromJson<ROOTJSON>(jsonString);
+        ROOTJSON json = null;
+        try
+        {
+            json = JsonUtility.FromJson<ROOTJSON>(jsonString);
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log(e.Message);
+        }
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             Debug.Log("Network Failed");
         }
 
-            if (json.responseCode == 200)
+            if (json != null && json.responseCode == 200)
             {
                 PlayerPrefs.SetString("Token", json.token_type + " " + json.accessToken);
                 PlayerPrefs.SetInt("Coins", json.user.coins);
@@ -113,6 +121,10 @@ public class PlayGame : MonoBehaviour
                 PlayerPrefs.SetInt("Gems", json.user.gems);
                 Debug.Log("Login Successful");
                 SceneManager.LoadScene(1);
+            }
+            else
+            {
+                loading.gameObject.SetActive(false);
             }
 
     }

@@ -10,6 +10,7 @@ public class ServerClient
 	public string clientName;
 	public TcpClient tcp;
 	public bool isHost;
+	public MemoryStream line = new MemoryStream();
 
 	public ServerClient(TcpClient tcp)
 	{
@@ -38,6 +39,7 @@ public class Server : MonoBehaviour
 
 		clients = new List<ServerClient>();
 		disconnectList = new List<ServerClient>();
+		Clear();
 
 
 		try
@@ -61,6 +63,7 @@ public class Server : MonoBehaviour
 			return;
 		}
 
+		lock (clients)
 		foreach (ServerClient c in clients)
 		{
 			if (!IsConnected(c.tcp))
@@ -72,17 +75,22 @@ public class Server : MonoBehaviour
 			else
 			{
 				NetworkStream s = c.tcp.GetStream();
-				if (s.DataAvailable)
+				while (s.DataAvailable)
 				{
-					StreamReader reader = new StreamReader(s, true);
-					string data = reader.ReadLine();
-
-					if (data != null)
+					int b = s.ReadByte();
+					if (b != '\n')
+						c.line.WriteByte((byte)b);
+					else
+					{
+						string data = System.Text.Encoding.UTF8.GetString(c.line.ToArray()).TrimEnd('\r');
+						c.line.SetLength(0);
 						OnIncommingData(c, data);
+					}
 				}
 			}
 		}
 
+		lock (clients)
 		for (int i = 0; i < disconnectList.Count; i++)
 		{
 			clients.Remove(disconnectList[i]);
@@ -102,7 +110,7 @@ public class Server : MonoBehaviour
 
 	private void startListening()
 	{
-		server.BeginAcceptTcpClient(AcceptTcpClient, server);
+		server.BeginAcceptTcpClient(ar => { lock (clients) AcceptTcpClient(ar); }, server);
 	}
 
 	private void AcceptTcpClient(System.IAsyncResult ar)

@@ -36,6 +36,13 @@ public class LobbyTests
 		Step(0.2f);
 		Assert.True(Shown("Play"));
 		Assert.False(Shown("Host2"));
+		Assert.False(Shown("Loading"));
+
+		Find<PlayGame>("Login").serverURL = "http://127.0.0.1:" + FreePort();
+		Click("Play");
+		Step(0.2f);
+		Assert.True(Shown("Play"));
+		Assert.False(Shown("Loading"));
 	}
 
 	[Fact]

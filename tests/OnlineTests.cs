@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -42,6 +44,18 @@ public class OnlineTests : IDisposable
 	}
 
 	Device bob;
+	readonly List<Device> devices = new List<Device>();
+
+	// Another device joins the table with its code.
+	Device Join(string player, string who = "SWHO|")
+	{
+		Device device = new Device(GameSetup.instance.gettableID());
+		devices.Add(device);
+		device.Expect(who);
+		device.Send("CWHO|" + player + "|0");
+		device.Expect("SCNN|" + player);
+		return device;
+	}
 
 	// Logs in, hosts a table from the lobby, and Bob joins it with the code.
 	Device Host(string button = "Host2", bool gems = false)
@@ -57,10 +71,7 @@ public class OnlineTests : IDisposable
 		Until(() => GameSetup.Names[0] != null);
 		for (int i = 0; i < 5; i++)
 			Click("Logo");
-		bob = new Device(GameSetup.instance.gettableID());
-		bob.Expect("SWHO|" + PlayerPrefs.GetString("Name") + "," + PlayerPrefs.GetInt("id") + "|");
-		bob.Send("CWHO|Bob,77|0");
-		bob.Expect("SCNN|Bob,77");
+		bob = Join("Bob,77", "SWHO|" + PlayerPrefs.GetString("Name") + "," + PlayerPrefs.GetInt("id") + "|");
 		return bob;
 	}
 
@@ -74,6 +85,7 @@ public class OnlineTests : IDisposable
 	public void Dispose()
 	{
 		bob?.Dispose();
+		devices.ForEach(device => device.Dispose());
 		Client client = UnityEngine.Object.FindObjectOfType<Client>();
 		if (client)
 		{
@@ -90,6 +102,15 @@ public class OnlineTests : IDisposable
 	}
 
 	static MultiplayerGoti Goti(string name) { return Find<MultiplayerGoti>(name); }
+
+	// Three gotis home and the fourth one square before it.
+	static void AlmostHome(string color, int seat)
+	{
+		for (int i = 1; i <= 3; i++)
+			Goti(color + i).Position = MultiplayerLudoGame.Home;
+		MultiplayerLudoManager._PlayerModels[seat].WinCount = 3;
+		Goti(color + "4").Position = MultiplayerLudoGame.Home - 1;
+	}
 
 	static void Place(string name, int position)
 	{
@@ -122,9 +143,8 @@ public class OnlineTests : IDisposable
 		bob.Expect("SMOVE|1");
 		Assert.Equal(0, Goti("Yellow1").GetMapIndex());
 
-		bob.Send("CMROLL|6");
+		bob.Send("CMROLL|6\nCGOTI|6|1|Red|2");
 		bob.Expect("SMROLL|6");
-		bob.Send("CGOTI|6|1|Red|2");
 		bob.Expect("SGOTI");
 		Until(() => Goti("Red3").GetMapIndex() == 26);
 	}
@@ -209,12 +229,10 @@ public class OnlineTests : IDisposable
 	public void AllFourHomeShowsTheWinners()
 	{
 		HostOnTurn();
-		for (int i = 1; i <= 3; i++)
-			Goti("Yellow" + i).Position = MultiplayerLudoGame.Home;
-		MultiplayerLudoManager._PlayerModels[0].WinCount = 3;
-		Goti("Yellow4").Position = MultiplayerLudoGame.Home - 1;
+		AlmostHome("Yellow", 0);
 		Roll(1);
 		bob.Expect("SGOTI|1|0|Yellow|3");
+		Assert.Equal("SGOTIDONE|1|1|77", bob.Expect("SGOTIDONE|1|"));
 		Until(() => Shown("WinningScreen"));
 		Assert.Equal(PlayerPrefs.GetString("Name"), Text("Winner0Name"));
 		Assert.Equal("Bob", Text("Winner1Name"));
@@ -225,10 +243,14 @@ public class OnlineTests : IDisposable
 	public void OtherPlayerLeavingWinsTheTable()
 	{
 		Host().Expect("SMOVE|0");
+		Place("Yellow1", 8);
+		Place("Red1", 34);
 		bob.Send("CLEFT|1");
 		bob.Expect("SLEFT|1");
 		Until(() => Shown("WinningScreen"));
 		Assert.Equal("Left", Text("RedName"));
+		Assert.Equal(8, Goti("Yellow1").GetMapIndex());
+		Assert.Equal(-1, Goti("Red1").Position);
 		Assert.Equal(PlayerPrefs.GetString("Name"), Text("Winner0Name"));
 	}
 
@@ -242,6 +264,8 @@ public class OnlineTests : IDisposable
 		bob.Expect("SWHO|");
 		bob.Send("CWHO|Bob,77|1");
 		bob.Expect("SCNN|Bob,77");
+		bob.Send("CROLL|");
+		Assert.Matches(@"^SROLL\|[1-6]00\|0$", bob.Expect("SROLL|"));
 		Load(1);
 		Type("TableCode", server.port);
 		Click("Join2");
@@ -264,19 +288,50 @@ public class OnlineTests : IDisposable
 		Until(() => Shown("ExitScreen"));
 	}
 
-	[Fact]
-	public void PrivateTableStartsWhenTheHostSaysSo()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PrivateTableStartsWhenTheHostSaysSo(bool three)
 	{
+		MultiplayerLudoManager._PlayerModels = new MultiplayerModel[4]; // as on a device at its first table
 		Host("CreatePrivate");
 		Assert.True(Shown("PrivateTable"));
 		Assert.Equal(GameSetup.instance.gettableID(), Text("PrivateID"));
 		Assert.True(Shown("Start"));
 		Until(() => Text("RedName") == "Bob");
+		if (three)
+			Join("Carol,78");
 		Click("Start");
 		bob.Expect("SSTART|");
 		bob.Expect("SMOVE|0");
 		Until(() => Clickable("YellowDice"));
 		Assert.False(Shown("PrivateTable"));
-		Assert.Equal("Bob", Text("RedName"));
+		Assert.Equal("Bob", Text(three ? "GreenName" : "RedName"));
+		if (three)
+			Assert.Equal("Carol", Text("RedName"));
+	}
+
+	// Bob leaves a table of four, Carol finishes, then this device: Dan, still playing, comes third and Bob last.
+	[Fact]
+	public void PlayerStillInTheGameRanksAboveOneWhoLeft()
+	{
+		Host("Host4");
+		Device carol = Join("Carol,78");
+		Join("Dan,79");
+		carol.Expect("SMOVE|0");
+		bob.Send("CLEFT|1");
+		carol.Expect("SLEFT|1");
+		Until(() => Clickable("YellowDice"));
+		Roll(2);
+		carol.Expect("SMOVE|2");
+		AlmostHome("Red", 2);
+		carol.Send("CMROLL|1\nCGOTI|1|2|Red|3");
+		carol.Expect("SGOTIDONE|2|1|78");
+		AlmostHome("Yellow", 0);
+		carol.Send("CMOVE|0");
+		Until(() => Clickable("YellowDice"));
+		Roll(1);
+		Until(() => Shown("WinningScreen"));
+		Assert.Equal(new[] { "Carol", PlayerPrefs.GetString("Name"), "Dan", "Bob" }, new[] { 0, 1, 2, 3 }.Select(i => Text("Winner" + i + "Name")));
 	}
 }
