@@ -80,12 +80,12 @@ public class GameSetup : MonoBehaviour
 		return playersCount;
 	}
 
-	public string gettableID()
+	public string getTableID()
 	{
 		return tableID.ToString();
 	}
 
-	public void disconnectCLient()
+	public void disconnectClient()
 	{
 		if (server)
 		{

@@ -52,7 +52,7 @@ public class MultiplayerLudoManager : MonoBehaviour
     private Client client;
     public static int myID;
     private int runningPlayerID;
-    private int cCOunt;
+    private int clientCount;
     private int diceRoll;
 
     public Image[] profile_Images;
@@ -63,13 +63,13 @@ public class MultiplayerLudoManager : MonoBehaviour
     private string loginURL = "/user/login";
     private string updateGems = "/user/updateGems";
     string userdetail = "/user/detail";
-    private string loginDeatilURL = "/user/detail";
+    private string loginDetailURL = "/user/detail";
     private string updateCoins = "/user/updateCoins";
 
     #region ANIMATION
     public static MultiplayerGoti activeGoti;
     public bool timeends;
-    public IEnumerator TIE;
+    public IEnumerator timerEnumerator;
     public IEnumerator reRollEnumerator;
     public Slider currentSlider;
     public Slider[] slider;
@@ -109,7 +109,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         else if (!GameSetup.instance.isHostofTable && PlayerCount == 1)
         {
             privateTableScreen.SetActive(true);
-            privateID.text = GameSetup.instance.gettableID();
+            privateID.text = GameSetup.instance.getTableID();
             startButton.gameObject.SetActive(false);
         }
 
@@ -122,7 +122,7 @@ public class MultiplayerLudoManager : MonoBehaviour
     {
         privateTableScreen.SetActive(true);
         blurImage.gameObject.SetActive(true);
-        privateID.text = GameSetup.instance.gettableID();
+        privateID.text = GameSetup.instance.getTableID();
     }
 
     public void createPrivate(int players)
@@ -150,7 +150,7 @@ public class MultiplayerLudoManager : MonoBehaviour
 
     public void showPlayer(int index, string name, int id, int count)
     {
-        cCOunt++;
+        clientCount++;
         switch (index)
         {
             case 0:
@@ -286,7 +286,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         headers.Add("Content-Type", "application/json");
         string data = "{\"id\":\"" + id + "\"}";
         byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
-        WWW www = new WWW(serverURL + loginDeatilURL, pData, headers);
+        WWW www = new WWW(serverURL + loginDetailURL, pData, headers);
         yield return www;
         string jsonString = www.text;
         Debug.Log(www.text);
@@ -351,7 +351,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         headers.Add("Content-Type", "application/json");
         string data = "{\"id\":\"" + id + "\"}";
         byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
-        WWW www = new WWW(serverURL + loginDeatilURL, pData, headers);
+        WWW www = new WWW(serverURL + loginDetailURL, pData, headers);
         yield return www;
         string jsonString = www.text;
         Debug.Log(www.text);
@@ -626,7 +626,7 @@ public class MultiplayerLudoManager : MonoBehaviour
             }
             if (gameStarted)
             {
-                StopCoroutine(TIE);
+                StopCoroutine(timerEnumerator);
                 currentSlider.value = 0;
             }
             if (PlayerCount == 2 && currentindex == 1)
@@ -637,9 +637,9 @@ public class MultiplayerLudoManager : MonoBehaviour
             {
                 currentSlider = slider[currentindex];
             }
-            TIE = Timerwait(currentSlider);
+            timerEnumerator = TimerWait(currentSlider);
             animationTime = 0;
-            StartCoroutine(TIE);
+            StartCoroutine(timerEnumerator);
             timeends = false;
             turnSwitched = -0.75f;
 
@@ -725,12 +725,12 @@ public class MultiplayerLudoManager : MonoBehaviour
             _PlayerModels[_currentPlayerIndex].MultiplayerController.ActiveGotis();
             if (gameStarted)
             {
-                StopCoroutine(TIE);
+                StopCoroutine(timerEnumerator);
                 currentSlider.value = 0;
             }
-            TIE = Timerwait(currentSlider);
+            timerEnumerator = TimerWait(currentSlider);
             animationTime = 0;
-            StartCoroutine(TIE);
+            StartCoroutine(timerEnumerator);
             timeends = false;
             Debug.Log(activeGoties);
             if (activeGoties == 1)
@@ -775,10 +775,10 @@ public class MultiplayerLudoManager : MonoBehaviour
         if (myID != int.Parse(player))
         {
             StartCoroutine(goti.MovePlayerServer(int.Parse(dice), player, color));
-            StopCoroutine(TIE);
+            StopCoroutine(timerEnumerator);
             currentSlider.value = 0;
             animationTime = 0;
-            StartCoroutine(TIE);
+            StartCoroutine(timerEnumerator);
             timeends = false;
         }
     }
@@ -814,7 +814,7 @@ public class MultiplayerLudoManager : MonoBehaviour
             _PlayerModels[_currentPlayerIndex].MultiplayerController.AllowReRoll();
 
             reRoll = false;
-            reRollEnumerator = WaitForReROll();
+            reRollEnumerator = WaitForReRoll();
             StartCoroutine(reRollEnumerator);
         }
         else
@@ -829,7 +829,7 @@ public class MultiplayerLudoManager : MonoBehaviour
     }
 
 
-    IEnumerator WaitForReROll()
+    IEnumerator WaitForReRoll()
     {
         Debug.Log(" 4Dice Value " + diceRoll);
 
@@ -918,16 +918,16 @@ public class MultiplayerLudoManager : MonoBehaviour
     {
         int rollValue;
         System.Random random = new System.Random();
-        int _one = random.Next(1, 7);
-        int _two = random.Next(3, 7);
+        int value = random.Next(1, 7);
+        int cheatedDice = random.Next(3, 7);
 
-        if (_two == 6)
+        if (cheatedDice == 6)
         {
-            rollValue = _two;
+            rollValue = cheatedDice;
         }
         else
         {
-            rollValue = _one;
+            rollValue = value;
         }
 
         return rollValue;
@@ -1093,9 +1093,9 @@ public class MultiplayerLudoManager : MonoBehaviour
         }
         GotiLocations[mapIndex].Add(MultiplayerGoti);
         Debug.Log("Added at: " + mapIndex);
-        foreach (MultiplayerGoti MultiplayerGotis in GotiLocations[mapIndex])
+        foreach (MultiplayerGoti goti in GotiLocations[mapIndex])
         {
-            Debug.Log(MultiplayerGotis.GetMapIndex());
+            Debug.Log(goti.GetMapIndex());
         }
     }
 
@@ -1213,10 +1213,10 @@ public class MultiplayerLudoManager : MonoBehaviour
         }
     }
 
-    public void GotiDone(MultiplayerController playerx)
+    public void GotiDone(MultiplayerController player)
     {
         RepeatTurn();
-        MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(playerx);
+        MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(player);
         MultiplayerModel.WinCount++;
         if (MultiplayerModel.WinCount != 4)
         {
@@ -1231,10 +1231,10 @@ public class MultiplayerLudoManager : MonoBehaviour
         if (PlayerLeft == 1 && !gameOver)
         {
             gameOver = true;
-            MultiplayerModel MultiplayerModel1 = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4 && !removedPlayers.Contains(System.Array.IndexOf(_PlayerModels, model)));
-            MultiplayerModel1.winSequence = PlayerCount - PlayerLeft;
-            FindObjectOfType<Client>().send("CGOTIDONE|" + System.Array.IndexOf(_PlayerModels, MultiplayerModel1) + "|" + MultiplayerModel1.winSequence + "|" + MultiplayerModel1.id + "");
-            client.send("CGOTIDONE|" + MultiplayerModel1.id + "|" + MultiplayerModel1.winSequence);
+            MultiplayerModel lastPlayer = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4 && !removedPlayers.Contains(System.Array.IndexOf(_PlayerModels, model)));
+            lastPlayer.winSequence = PlayerCount - PlayerLeft;
+            FindObjectOfType<Client>().send("CGOTIDONE|" + System.Array.IndexOf(_PlayerModels, lastPlayer) + "|" + lastPlayer.winSequence + "|" + lastPlayer.id + "");
+            client.send("CGOTIDONE|" + lastPlayer.id + "|" + lastPlayer.winSequence);
             GameOver();
         }
     }
@@ -1345,8 +1345,8 @@ public class MultiplayerLudoManager : MonoBehaviour
 
         for (int i = 0; i < PlayerCount; i++)
         {
-            Text[] wsocTexts1 = WinnersOnWinningScreen[i].GetComponentsInChildren<Text>();
-            foreach (Text text in wsocTexts1)
+            Text[] winnerTexts = WinnersOnWinningScreen[i].GetComponentsInChildren<Text>();
+            foreach (Text text in winnerTexts)
             {
                 if (text.gameObject.CompareTag("Name"))
                 {
@@ -1508,7 +1508,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         exitScreen.SetActive(true);
         blurImage.gameObject.SetActive(true);
     }
-    IEnumerator Timerwait(Slider slider)
+    IEnumerator TimerWait(Slider slider)
     {
         gameStarted = true;
         while (animationTime < 12)

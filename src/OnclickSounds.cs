@@ -17,7 +17,7 @@ public class OnclickSounds : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("Sound") == 1)
         {
-			Playsound();
+			PlaySound();
 			Debug.Log("Sound ON");
 		}
 		else
@@ -26,7 +26,7 @@ public class OnclickSounds : MonoBehaviour
 		}
 	}
 
-	private void Playsound()
+	private void PlaySound()
 	{
 		AudioSource.PlayOneShot(AudioClip);
 	}

@@ -45,7 +45,7 @@ public class PlayGame : MonoBehaviour
         SceneManager.LoadScene(1);
         FindObjectOfType<Client>().CloseSocket();
         Destroy(FindObjectOfType<Client>().gameObject);
-		GameSetup.instance.disconnectCLient();
+		GameSetup.instance.disconnectClient();
 
 	}
 
@@ -71,7 +71,7 @@ public class PlayGame : MonoBehaviour
         SceneManager.LoadScene(level);
         FindObjectOfType<Client>().CloseSocket();
         Destroy(FindObjectOfType<Client>().gameObject);
-		GameSetup.instance.disconnectCLient();
+		GameSetup.instance.disconnectClient();
 
 	}
 

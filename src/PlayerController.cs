@@ -60,7 +60,7 @@ public class PlayerController : MonoBehaviour
 
     public bool CanMoveAhead(int dice)
     {
-        return Gotis.Any(player => player.CanGoAhead(dice));
+        return Gotis.Any(goti => goti.CanGoAhead(dice));
     }
 
     public int GetSinglePlayableDice(Goti goti)

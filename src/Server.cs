@@ -84,7 +84,7 @@ public class Server : MonoBehaviour
 					{
 						string data = System.Text.Encoding.UTF8.GetString(c.line.ToArray()).TrimEnd('\r');
 						c.line.SetLength(0);
-						OnIncommingData(c, data);
+						OnIncomingData(c, data);
 					}
 				}
 			}
@@ -118,9 +118,9 @@ public class Server : MonoBehaviour
 		if (!serverStarted) return;
 		TcpListener listener = (TcpListener)ar.AsyncState;
 		string allUsers = "";
-		foreach (ServerClient i in clients)
+		foreach (ServerClient client in clients)
 		{
-			allUsers += i.clientName + '|';
+			allUsers += client.clientName + '|';
 		}
 		ServerClient sc = new ServerClient(listener.EndAcceptTcpClient(ar));
 		clients.Add(sc);
@@ -175,7 +175,7 @@ public class Server : MonoBehaviour
 		}
 	}
 
-    private void OnIncommingData(ServerClient c, string data)
+    private void OnIncomingData(ServerClient c, string data)
 	{
 		Debug.Log("Server " + data);
 		string[] aData = data.Split('|');

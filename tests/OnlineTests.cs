@@ -49,7 +49,7 @@ public class OnlineTests : IDisposable
 	// Another device joins the table with its code.
 	Device Join(string player, string who = "SWHO|")
 	{
-		Device device = new Device(GameSetup.instance.gettableID());
+		Device device = new Device(GameSetup.instance.getTableID());
 		devices.Add(device);
 		device.Expect(who);
 		device.Send("CWHO|" + player + "|0");
@@ -92,7 +92,7 @@ public class OnlineTests : IDisposable
 			client.CloseSocket();
 			UnityEngine.Object.Destroy(client.gameObject);
 		}
-		GameSetup.instance?.disconnectCLient();
+		GameSetup.instance?.disconnectClient();
 	}
 
 	static void Roll(int value)
@@ -296,7 +296,7 @@ public class OnlineTests : IDisposable
 		MultiplayerLudoManager._PlayerModels = new MultiplayerModel[4]; // as on a device at its first table
 		Host("CreatePrivate");
 		Assert.True(Shown("PrivateTable"));
-		Assert.Equal(GameSetup.instance.gettableID(), Text("PrivateID"));
+		Assert.Equal(GameSetup.instance.getTableID(), Text("PrivateID"));
 		Assert.True(Shown("Start"));
 		Until(() => Text("RedName") == "Bob");
 		if (three)
