@@ -267,11 +267,10 @@ public class MultiplayerLudoManager : MonoBehaviour
 
         string data = "{\"id\":\"" + PlayerPrefs.GetInt("id") + "\",\"coins\":\"" + bet + "\"}";
         Debug.Log(data);
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
         WWW www = new WWW(serverURL + updateCoins, pData, headers);
         yield return www;
         Debug.Log("sdrfaf");
-        string jsonString = www.text;
         Debug.Log(www.text);
         Debug.Log(www.error);
         if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -285,7 +284,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         string data = "{\"id\":\"" + id + "\"}";
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
         WWW www = new WWW(serverURL + loginDetailURL, pData, headers);
         yield return www;
         string jsonString = www.text;
@@ -350,7 +349,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         string data = "{\"id\":\"" + id + "\"}";
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
         WWW www = new WWW(serverURL + loginDetailURL, pData, headers);
         yield return www;
         string jsonString = www.text;
@@ -456,7 +455,6 @@ public class MultiplayerLudoManager : MonoBehaviour
         }
         Debug.Log("3");
         _currentPlayerIndex = -1;
-        Client cine = FindObjectOfType<Client>();
         if (myID == 0)
         {
             NextTurn();
@@ -508,7 +506,6 @@ public class MultiplayerLudoManager : MonoBehaviour
             _currentPlayerIndex++;
         }
         _currentPlayerIndex = -1;
-        Client t = FindObjectOfType<Client>();
         if (myID == 0)
         {
             NextTurn();
@@ -562,7 +559,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         {
             _repeatTurn = false;
             Debug.LogError("1Current Active Player index : " + _currentPlayerIndex);
-            FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|1|" + myID + "");
+            FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|1|" + myID);
         }
         else
         {
@@ -571,14 +568,14 @@ public class MultiplayerLudoManager : MonoBehaviour
             {
                 _repeatTurn = false;
                 Debug.LogError("2Current Active Player index : " + _currentPlayerIndex);
-                FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|11|" + myID + "");
+                FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|11|" + myID);
             }
             else
             {
                 _repeatTurn = false;
                 Debug.LogError("3Current Active Player index : " + _currentPlayerIndex);
                 _currentPlayerIndex = (_currentPlayerIndex + 1) % PlayerCount;
-                FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|12|" + myID + "");
+                FindObjectOfType<Client>().send("CMOVE|" + _currentPlayerIndex + "|12|" + myID);
             }
             Debug.LogError("Current Active Player index : " + _currentPlayerIndex);
         }
@@ -680,7 +677,6 @@ public class MultiplayerLudoManager : MonoBehaviour
 
     public void UpdateStack()
     {
-        int[] values = this.values;
         string st = string.Empty;
 
         foreach (int value in values)
@@ -867,7 +863,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         int gems = 0 - gemCount;
         string data = "{\"id\":\"" + id + "\",\"gems\":\"" + gems + "\"}";
         Debug.Log(data);
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
         WWW www = new WWW(serverURL + updateGems, pData, headers);
         yield return www;
         string jsonString = www.text;
@@ -891,7 +887,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         headers.Add("Content-Type", "application/json");
         string data = "{\"id\":\"" + id + "\"}";
         Debug.Log(data);
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
         WWW www = new WWW(serverURL + userdetail, pData, headers);
         yield return www;
         string jsonString = www.text;
@@ -944,10 +940,8 @@ public class MultiplayerLudoManager : MonoBehaviour
 
     public int GetAvailableDice(MultiplayerGoti MultiplayerGoti, string dice)
     {
-        int[] values = this.values;
-        int availableDiceCount = 0;
         int availableValueIndex = 0;
-        Debug.LogError("Dice values = " + this.values);
+        Debug.LogError("Dice values = " + values);
         Debug.LogError("Dice value = " + dice);
         Debug.LogError("Dice index = " + availableValueIndex);
         for (int i = 0; i < values.Length; i++)
@@ -974,7 +968,6 @@ public class MultiplayerLudoManager : MonoBehaviour
     {
         Debug.Log("GetAvailableDiceServer");
 
-        int[] values = this.values;
         int availableDiceCount = 0;
         int availableValueIndex = 0;
 
@@ -1010,9 +1003,7 @@ public class MultiplayerLudoManager : MonoBehaviour
 
         }
 
-        int value1 = PopValueFromIndex(availableValueIndex);
-
-        return value1;
+        return PopValueFromIndex(availableValueIndex);
     }
 
     public void StackSelectionRequired(MultiplayerController MultiplayerController)
@@ -1192,14 +1183,13 @@ public class MultiplayerLudoManager : MonoBehaviour
             for (int i = 0; i < 4; i++)
             {
                 MultiplayerGoti MultiplayerGoti = _PlayerModels[playerID].MultiplayerController.MultiplayerGoti[i];
-                MultiplayerController playerx = _PlayerModels[playerID].MultiplayerController;
-                KillRemovedGoti(playerx, MultiplayerGoti);
+                KillRemovedGoti(_PlayerModels[playerID].MultiplayerController, MultiplayerGoti);
             }
 
             MultiplayerModel.winSequence = _players;
             PlayerLeft--;
             _players--;
-            FindObjectOfType<Client>().send("CLEFT|" + playerID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id + "");
+            FindObjectOfType<Client>().send("CLEFT|" + playerID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id);
         }
 
         if (PlayerLeft == 1 && !gameOver)
@@ -1207,7 +1197,7 @@ public class MultiplayerLudoManager : MonoBehaviour
             gameOver = true;
             MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(_PlayerModels[myID].MultiplayerController);
             MultiplayerModel.winSequence = _players;
-            FindObjectOfType<Client>().send("CGOTIDONE|" + myID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id + "");
+            FindObjectOfType<Client>().send("CGOTIDONE|" + myID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id);
             Debug.Log("==== CGOTIDONE|" + myID + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id);
             GameOver();
         }
@@ -1227,13 +1217,13 @@ public class MultiplayerLudoManager : MonoBehaviour
         MultiplayerModel.winSequence = PlayerCount - PlayerLeft;
         PlayerLeft--;
         _players--;
-        FindObjectOfType<Client>().send("CGOTIDONE|" + currentindex + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id + "");
+        FindObjectOfType<Client>().send("CGOTIDONE|" + currentindex + "|" + MultiplayerModel.winSequence + "|" + MultiplayerModel.id);
         if (PlayerLeft == 1 && !gameOver)
         {
             gameOver = true;
             MultiplayerModel lastPlayer = System.Array.Find(_PlayerModels, model => model.active && model.WinCount < 4 && !removedPlayers.Contains(System.Array.IndexOf(_PlayerModels, model)));
             lastPlayer.winSequence = PlayerCount - PlayerLeft;
-            FindObjectOfType<Client>().send("CGOTIDONE|" + System.Array.IndexOf(_PlayerModels, lastPlayer) + "|" + lastPlayer.winSequence + "|" + lastPlayer.id + "");
+            FindObjectOfType<Client>().send("CGOTIDONE|" + System.Array.IndexOf(_PlayerModels, lastPlayer) + "|" + lastPlayer.winSequence + "|" + lastPlayer.id);
             client.send("CGOTIDONE|" + lastPlayer.id + "|" + lastPlayer.winSequence);
             GameOver();
         }
@@ -1338,8 +1328,6 @@ public class MultiplayerLudoManager : MonoBehaviour
     {
 
         SortPlayerModels();
-        Transform goti = null;
-        Text colorname = null;
         Debug.Log("Player Count = " + PlayerCount);
 
 

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 public class Muter : MonoBehaviour
 {
-    public Muter() { }
-
 	public void MuteSound(GameObject Off)
 	{
 		if (!Off.activeSelf)

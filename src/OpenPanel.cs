@@ -44,7 +44,6 @@ public class OpenPanel : MonoBehaviour
 
     IEnumerator LerpUp(){
         float progress = 0f;
-        float curvePercent = animationCurve.Evaluate(progress);
         while(progress <= 1f){
             Open_Panel.transform.localScale = Vector3.Lerp(InitialScale, MiddleScale, progress);
             progress += Time.deltaTime * TimeScale;

@@ -90,7 +90,7 @@ public class PlayGame : MonoBehaviour
         headers.Add("Content-Type", "application/json");
         string data = "{\"device_id\":\"" + deviceID + "\"}";
         Debug.Log(data);
-        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
+        byte[] pData = System.Text.Encoding.ASCII.GetBytes(data);
 
         WWW www = new WWW(serverURL + loginURL, pData, headers);
         yield return www;

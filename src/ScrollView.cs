@@ -7,12 +7,6 @@ public class ScrollView : MonoBehaviour
     int buttonSize = 80;
     public int numberOfButtons = 2;
 
-
-    void Start()
-    {
-        int contSize = buttonSize * numberOfButtons;
-    }
-
     void Update()
     {
         if (cont.offsetMax.x < 0)

@@ -184,18 +184,16 @@ public class Server : MonoBehaviour
 		{
 			case "CWHO":
 					c.clientName = aData[1];
-					c.isHost = (aData[2] == "0") ? false : true;
+					c.isHost = aData[2] != "0";
 					Broadcast("SCNN|" + c.clientName, clients);
 					break;
 
 			case "CMOVE":
-                    data.Replace('C', 'S');
 					Clear();
 					Broadcast("SMOVE|" + aData[1], clients);
 				break;
 
 			case "CSTACK":
-                    data.Replace('C', 'S');
 					Broadcast("SSTACK|" + aData[1] + "|" + aData[2], clients);
 				break;
 
@@ -231,8 +229,6 @@ public class Server : MonoBehaviour
 		{
 			NextTurn();
 		}
-
-        bool k = false;
 	}
 
 	private bool IsFull()
@@ -323,12 +319,12 @@ public class Server : MonoBehaviour
 		Clear();
 		if (_repeatTurn)
 		{
-			_currentPlayerIndex %= Server.PlayerCount;
+			_currentPlayerIndex %= PlayerCount;
 			_repeatTurn = false;
 		}
 		else
 		{
-			_currentPlayerIndex = (_currentPlayerIndex + 1) % Server.PlayerCount;
+			_currentPlayerIndex = (_currentPlayerIndex + 1) % PlayerCount;
 		}
 	}
 	#endregion

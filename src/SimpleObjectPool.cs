@@ -16,7 +16,7 @@ public class SimpleObjectPool : MonoBehaviour
         }
         else
         {
-            spawnedGameObject = (GameObject)GameObject.Instantiate(prefab);
+            spawnedGameObject = Instantiate(prefab);
             PooledObject pooledObject = spawnedGameObject.AddComponent<PooledObject>();
             pooledObject.pool = this;
         }
@@ -31,7 +31,7 @@ public class SimpleObjectPool : MonoBehaviour
     {
         PooledObject pooledObject = toReturn.GetComponent<PooledObject>();
 
-        // Check the pool is a re an object should be returned to. If so add it back to the pool and parent it to this object
+        // If the object came from this pool, add it back to the pool and parent it to this object
         if (pooledObject != null && pooledObject.pool == this)
         {
             toReturn.transform.SetParent(transform);
