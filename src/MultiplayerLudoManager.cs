@@ -438,7 +438,7 @@ public class MultiplayerLudoManager : MonoBehaviour
                         _PlayerModels[i].active = true;
                         Players[i].SetActive(true);
                     }
-                    for (int i = PlayerCount; i < 4; i++)
+                    for (int i = PlayerCount; i < Players.Length; i++)
                     {
                         Players[i].SetActive(false);
                     }
@@ -491,7 +491,7 @@ public class MultiplayerLudoManager : MonoBehaviour
                         _PlayerModels[i].active = true;
                         Players[i].SetActive(true);
                     }
-                    for (int i = PlayerCount; i < 4; i++)
+                    for (int i = PlayerCount; i < Players.Length; i++)
                     {
                         Players[i].SetActive(false);
                     }
@@ -1180,7 +1180,7 @@ public class MultiplayerLudoManager : MonoBehaviour
 
             MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(_PlayerModels[playerID].MultiplayerController);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < _PlayerModels[playerID].MultiplayerController.MultiplayerGoti.Length; i++)
             {
                 MultiplayerGoti MultiplayerGoti = _PlayerModels[playerID].MultiplayerController.MultiplayerGoti[i];
                 KillRemovedGoti(_PlayerModels[playerID].MultiplayerController, MultiplayerGoti);
@@ -1472,7 +1472,7 @@ public class MultiplayerLudoManager : MonoBehaviour
         {
             values[i] = values[i + 1];
         }
-        for (int i = _arrayPointer; i < 9; i++)
+        for (int i = _arrayPointer; i < values.Length; i++)
         {
             values[i] = 0;
         }

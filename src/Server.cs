@@ -283,7 +283,7 @@ public class Server : MonoBehaviour
 		{
 			_values[i] = _values[i + 1];
 		}
-		for (int i = _arrayPointer; i < 3; i++)
+		for (int i = _arrayPointer; i < _values.Length; i++)
 		{
 			_values[i] = 0;
 		}
