@@ -1,8 +1,10 @@
-using System;using System.IO;using System.Text;using System.Text.RegularExpressions;using System.Globalization;namespace SimpleJSON{
-public static class JSON
+namespace SimpleJSON
 {
-	public static JSONNode Parse(string aJSON)
+	public static class JSON
 	{
-		return JSONNode.Parse(aJSON);
+		public static JSONNode Parse(string aJSON)
+		{
+			return JSONNode.Parse(aJSON);
+		}
 	}
-}}
+}
