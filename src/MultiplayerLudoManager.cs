@@ -1178,12 +1178,13 @@ public class MultiplayerLudoManager : MonoBehaviour
                 NameTexts[playerID].text = "Left";
             }
 
-            MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(_PlayerModels[playerID].MultiplayerController);
+            MultiplayerController player = _PlayerModels[playerID].MultiplayerController;
+            MultiplayerModel MultiplayerModel = GetAlignedPlayerModel(player);
 
-            for (int i = 0; i < _PlayerModels[playerID].MultiplayerController.MultiplayerGoti.Length; i++)
+            for (int i = 0; i < player.MultiplayerGoti.Length; i++)
             {
-                MultiplayerGoti MultiplayerGoti = _PlayerModels[playerID].MultiplayerController.MultiplayerGoti[i];
-                KillRemovedGoti(_PlayerModels[playerID].MultiplayerController, MultiplayerGoti);
+                MultiplayerGoti MultiplayerGoti = player.MultiplayerGoti[i];
+                KillRemovedGoti(player, MultiplayerGoti);
             }
 
             MultiplayerModel.winSequence = _players;
